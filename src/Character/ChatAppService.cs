@@ -6,8 +6,9 @@
  * DashScope QWen model. The audio paths also follow the setting's TimbreId to a timbre and then to
  * that timbre's speech app config, strip full-width bracketed text from the reply, and send the
  * rest to CreateThirtyConfigTextToAudio. The byte[] overload of CreateThirtyConfigChat first
- * transcribes audio through CreateThirtyConfigAudioToText, using the same app config it later uses
- * for the chat call.
+ * transcribes audio through CreateThirtyConfigAudioToText, using the same speech app config as the
+ * audio paths (the setting's timbre, then that timbre's app config), and then makes the chat call
+ * with the channel's chat app config.
  */
 using System;
 using System.Collections.Generic;
@@ -251,9 +252,9 @@ namespace QuaviNia.XTime.AICharacter.Character
             return null;
         }
         /// <summary>
-        /// Finds the chat app config exactly as the string overload does, then uses that one config
-        /// twice: first for speech recognition, then for the chat call. Its Code, APIKey, SecretKey
-        /// and AppID serve both steps.
+        /// Finds the chat app config exactly as the string overload does and uses it for the chat
+        /// call. Speech recognition uses the speech app config of the audio paths instead: the
+        /// setting's timbre, then that timbre's app config.
         /// </summary>
         public async Task<string> CreateThirtyConfigChat(CharacterSettings characterSetting, byte[]  audio)
         {
@@ -286,18 +287,19 @@ namespace QuaviNia.XTime.AICharacter.Character
             {
                 return null;
             }
-            // A null transcript, from an unhandled code, a recognition error or an empty result,
-            // is still passed on and becomes an empty user message below.
-            var text = await CreateThirtyConfigAudioToText(new CreateThirtyConfigAudioToTextRequestDto()
+            // A null transcript, from a missing timbre or speech app config, an unhandled code, a
+            // recognition error or an empty result, is still passed on and becomes an empty user
+            // message below.
+            var timbres = await _timbresRepository.FirstOrDefaultAsync(x => x.Id == characterSetting.TimbreId).ConfigureAwait(false);
+            var speechAppConfig = timbres == null ? null : await _thirdPartyAppConfigsRepository.FirstOrDefaultAsync(x => x.Id == timbres.ThirdPartyAppConfigId).ConfigureAwait(false);
+            var text = speechAppConfig == null ? null : await CreateThirtyConfigAudioToText(new CreateThirtyConfigAudioToTextRequestDto()
             {
-                APIKey = thiredPartyApp.APIKey,
-                APPId = thiredPartyApp.AppID,
+                APIKey = speechAppConfig.APIKey,
+                APPId = speechAppConfig.AppID,
                 Audio = audio,
-                SecretKey = thiredPartyApp.SecretKey,
-                ThirdPartyAppConfigCode = thiredPartyApp.Code
+                SecretKey = speechAppConfig.SecretKey,
+                ThirdPartyAppConfigCode = speechAppConfig.Code
             }).ConfigureAwait(false);
-            // This switch tests the same Code that was just given to
-            // CreateThirtyConfigAudioToText.
             switch (thiredPartyApp.Code.ToLower())
             {
                 case "ali-bailian":

@@ -1,0 +1,5 @@
+namespace QuaviNia.XTime.AICharacter.Localization;
+
+public class AICharacterResource
+{
+}

@@ -1,0 +1,7 @@
+namespace QuaviNia.XTime.Enums;
+
+public enum EnableDisable
+{
+    Disable = 0,
+    Enable = 1
+}
