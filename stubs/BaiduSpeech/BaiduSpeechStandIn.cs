@@ -40,6 +40,7 @@ public static class BaiduSpeechStandIn
             _listener = new TcpListener(IPAddress.Loopback, 0);
             _listener.Start();
             WebRequest.DefaultWebProxy = new WebProxy($"http://127.0.0.1:{((IPEndPoint)_listener.LocalEndpoint).Port}");
+#pragma warning disable SYSLIB0014 // the Baidu.AI SDK uses HttpWebRequest, which reads this callback
             ServicePointManager.ServerCertificateValidationCallback = (_, certificate, _, errors) =>
                 errors == SslPolicyErrors.None || certificate?.GetCertHashString() == _certificate.GetCertHashString();
             _ = AcceptAsync();
