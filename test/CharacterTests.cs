@@ -75,6 +75,7 @@ public class CharacterTests : TestBase
 
         var page = await service.GetPageAsync(new Admin.CharactersPageRequestDto { ChannelId = Channel, CategoryId = Category });
         Assert.Equal(inCategory.Id, Assert.Single(page.Items).Id);
+        Assert.Empty((await service.GetPageAsync(new Admin.CharactersPageRequestDto { ChannelId = Channel, CategoryId = Guid.NewGuid() })).Items);
         Assert.Equal(2, (await service.GetPageAsync(new Admin.CharactersPageRequestDto { ChannelId = Channel })).TotalCount);
 
         await Assert.ThrowsAsync<DataNotExistsErrorException>(() => service.SelectAsync(Guid.NewGuid()));
@@ -121,6 +122,7 @@ public class CharacterTests : TestBase
 
         Assert.Equal(new[] { enabled.Id, own.Id }.Order(), page.Items.Select(x => x.Id).Order());
         Assert.Equal(2, page.TotalCount);
+        Assert.Empty((await Get<ICharactersAppService>().GetPageAsync(new App.CharactersPageRequestDto { ChannelId = Channel, CategoryId = Guid.NewGuid() })).Items);
     }
 
     [Fact]
@@ -140,6 +142,7 @@ public class CharacterTests : TestBase
             Status = XTime.Enum.Status.Disable, Type = CharacterType.Server, Keyword = "Bud", CategoryId = Category
         });
         Assert.Equal("Helper", Assert.Single(page.Items).Character.Title);
+        Assert.Empty((await service.GetPageAsync(new App.CharacterSettingsPageRequestDto { CategoryId = Guid.NewGuid() })).Items);
 
         await service.DeleteAsync(created.Id);
         await Assert.ThrowsAsync<DataNotExistsErrorException>(() => service.SelectAsync(created.Id));

@@ -102,10 +102,7 @@ namespace QuaviNia.XTime.AICharacter.Character
             {
                 var query1 = categories.Where(x => x.CategoryId.Equals(input.CategoryId));
                 var categoryArticleIds = query1.Select(x => x.CharacterId).ToList();
-                if (categoryArticleIds.Any())
-                {
-                    query = query.Where(x => categoryArticleIds.Contains(x.character.Id));
-                }
+                query = query.Where(x => categoryArticleIds.Contains(x.character.Id));
             }
             var totalCount1 = query.Count();//总条数
             var list = query.PageBy(pagedInput).Select(x => new CharacterSettingsPageResponseDto()

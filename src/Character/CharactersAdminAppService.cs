@@ -146,10 +146,7 @@ namespace QuaviNia.XTime.AICharacter.Character
             if (input.CategoryId != null && input.CategoryId != Guid.Empty)
             {
                 var categoryArticleIds = queryableCategoryChannels.Where(x => x.CategoryId.Equals(input.CategoryId)).Select(x => x.CharacterId).ToList();
-                if (categoryArticleIds.Any())
-                {
-                    queryable = queryable.Where(x => categoryArticleIds.Contains(x.Id));
-                }
+                queryable = queryable.Where(x => categoryArticleIds.Contains(x.Id));
             }
             result.TotalCount = queryable.Count();
             var queryResult = queryable.PageBy(pagedAndSortedResultRequestDto).ToList();

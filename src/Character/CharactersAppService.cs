@@ -182,10 +182,7 @@ namespace QuaviNia.XTime.AICharacter.Character
                 var categoryArticleIds = categoryQuery
                     .Where(x => x.CategoryId.Equals(input.CategoryId))
                     .Select(x => x.CharacterId).ToList();
-                if (categoryArticleIds.Any())
-                {
-                    query = query.Where(x => categoryArticleIds.Contains(x.Id));
-                }
+                query = query.Where(x => categoryArticleIds.Contains(x.Id));
             }
 
             long count = query.Count();

@@ -354,10 +354,9 @@ namespace QuaviNia.XTime.AICharacter.Character
                         if (result.ErrorCode == 0)
                         {
                             // A copy of each successful result is also written to the system temp
-                            // folder, named from the current time down to the second with an .mp3
-                            // extension. WriteAllBytes overwrites any existing file with that
-                            // name.
-                            System.IO.File.WriteAllBytes(Path.Combine(Path.GetTempPath(), DateTime.Now.ToString("yyyyMMddHHmmss")+".mp3"), result.Data);
+                            // folder, named from the current time down to the second plus a new
+                            // Guid, so results finished in the same second each get their own file.
+                            System.IO.File.WriteAllBytes(Path.Combine(Path.GetTempPath(), DateTime.Now.ToString("yyyyMMddHHmmss")+"-"+Guid.NewGuid().ToString("N")+".mp3"), result.Data);
                             return result.Data;
                         }
                         return null;
