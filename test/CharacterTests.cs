@@ -18,7 +18,7 @@ public class CharacterTests : TestBase
     private static readonly Guid Category = Guid.Parse("cccccccc-0000-0000-0000-00000000000c");
 
     [Fact]
-    public async Task J0_module_boots_with_seeded_channel_and_every_service()
+    public async Task Module_boots_with_seeded_channel_and_every_service()
     {
         var channel = await Get<IChannelsAppService>().GetAsync(Channel);
         Assert.Equal("chat", channel.Config.ThirdPartyApp.Single().Key);
@@ -27,7 +27,7 @@ public class CharacterTests : TestBase
     }
 
     [Fact]
-    public async Task J1_admin_creates_reads_updates_pages_and_deletes_a_character()
+    public async Task Admin_creates_reads_updates_pages_and_deletes_a_character()
     {
         var service = Get<ICharactersAdminAppService>();
         var created = await service.InsertAsync(new Admin.CharactersCreateDto
@@ -84,7 +84,7 @@ public class CharacterTests : TestBase
     }
 
     [Fact]
-    public async Task J2_user_creates_reads_updates_and_deletes_own_character()
+    public async Task User_creates_reads_updates_and_deletes_own_character()
     {
         var service = Get<ICharactersAppService>();
         var created = await service.InsertAsync(new App.CharactersCreateDto { ChannelId = Channel, Title = "Mine", Status = EnableDisable.Enable, Categories = [Category] });
@@ -126,7 +126,7 @@ public class CharacterTests : TestBase
     }
 
     [Fact]
-    public async Task J3_user_creates_reads_updates_pages_and_deletes_a_setting()
+    public async Task User_creates_reads_updates_pages_and_deletes_a_setting()
     {
         var character = await CreateSystemCharacterAsync("Helper", category: Category);
         var created = await CreateSettingAsync(character.Id);

@@ -24,7 +24,7 @@ public class ChatTests : TestBase
         await Get<ICharacterSettingsRepository>().FirstOrDefaultAsync(x => x.Id == id);
 
     [Fact]
-    public async Task J6_character_answers_a_text_message()
+    public async Task Character_answers_a_text_message()
     {
         var reply = await Get<IChatAppService>().CreateAsync(new CreateChatDto { CharacterSettingId = await CreateSettingIdAsync(), Message = "Hello" });
 
@@ -33,7 +33,7 @@ public class ChatTests : TestBase
     }
 
     [Fact]
-    public async Task J7_spoken_reply_drops_full_width_brackets_in_both_overloads()
+    public async Task Spoken_reply_drops_full_width_brackets_in_both_overloads()
     {
         var settingId = await CreateSettingIdAsync();
         var chat = Get<IChatAppService>();
@@ -48,7 +48,7 @@ public class ChatTests : TestBase
     }
 
     [Fact]
-    public async Task J8_speech_round_trips_and_a_voice_message_reaches_the_model()
+    public async Task Speech_round_trips_and_a_voice_message_reaches_the_model()
     {
         var chat = Get<IChatAppService>();
         var audio = await chat.CreateThirtyConfigTextToAudio(new CreateThirtyConfigTextToAudioRequestDto

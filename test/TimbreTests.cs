@@ -14,7 +14,7 @@ namespace QuaviNia.XTime.AICharacter.Tests;
 public class TimbreTests : TestBase
 {
     [Fact]
-    public async Task J4_admin_creates_gets_updates_pages_and_deletes_a_timbre()
+    public async Task Admin_creates_gets_updates_pages_and_deletes_a_timbre()
     {
         var service = Get<ITimbresAdminAppService>();
         var created = await CreateTimbreAsync("4");
@@ -51,7 +51,7 @@ public class TimbreTests : TestBase
     }
 
     [Fact]
-    public async Task J5_user_lists_a_channels_timbres_highest_sort_first()
+    public async Task User_lists_a_channels_timbres_highest_sort_first()
     {
         await CreateTimbreAsync("1", sort: 1);
         await CreateTimbreAsync("9", sort: 9);
