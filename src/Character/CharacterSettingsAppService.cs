@@ -38,8 +38,7 @@ namespace QuaviNia.XTime.AICharacter.Character
             var character = await _charactersRepository.FirstOrDefaultAsync(_ => _.Id == model.CharacterId).ConfigureAwait(false);
             if (character != null)
             {
-                var characterDto = ObjectMapper.Map<Characters, CharactersDto>(character);
-                dto.Character = characterDto;
+                dto.Character = ObjectMapper.Map<Characters, CharactersDto>(character);
             }
             return dto;
         }
@@ -83,7 +82,6 @@ namespace QuaviNia.XTime.AICharacter.Character
         /// <returns></returns>
         public virtual async Task<PagedResultDto<CharacterSettingsPageResponseDto>> GetPageAsync(CharacterSettingsPageRequestDto input)
         {
-            var totalCount = new PagedResultDto<CharacterSettingsPageResponseDto>();
             var pagedInput = new PagedAndSortedResultRequestDto { MaxResultCount = input.PageSize, SkipCount = input.GetSkipCount() };
             var characters = await _charactersRepository.GetQueryableAsync().ConfigureAwait(false);
             var categories = await _characterCategoriesRepository.GetQueryableAsync().ConfigureAwait(false);
@@ -100,11 +98,10 @@ namespace QuaviNia.XTime.AICharacter.Character
                 .WhereIf(!string.IsNullOrEmpty(input.Keyword), x => x.characterSetting.SystemNickName.Contains(input.Keyword.Trim()));
             if (input.CategoryId != null && input.CategoryId != System.Guid.Empty)
             {
-                var query1 = categories.Where(x => x.CategoryId.Equals(input.CategoryId));
-                var categoryArticleIds = query1.Select(x => x.CharacterId).ToList();
-                query = query.Where(x => categoryArticleIds.Contains(x.character.Id));
+                var categoryCharacterIds = categories.Where(x => x.CategoryId.Equals(input.CategoryId)).Select(x => x.CharacterId).ToList();
+                query = query.Where(x => categoryCharacterIds.Contains(x.character.Id));
             }
-            var totalCount1 = query.Count();//总条数
+            var totalCount = query.Count();//总条数
             var list = query.PageBy(pagedInput).Select(x => new CharacterSettingsPageResponseDto()
             {
                 Id = x.characterSetting.Id,
@@ -119,8 +116,7 @@ namespace QuaviNia.XTime.AICharacter.Character
                     Title = x.character.Title
                 }
             }).ToList();
-            totalCount = new PagedResultDto<CharacterSettingsPageResponseDto>(totalCount1, list);
-            return totalCount;
+            return new PagedResultDto<CharacterSettingsPageResponseDto>(totalCount, list);
         }
     }
 }

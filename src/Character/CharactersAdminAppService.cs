@@ -137,16 +137,16 @@ namespace QuaviNia.XTime.AICharacter.Character
                 MaxResultCount = input.PageSize,
                 SkipCount = input.GetSkipCount()
             };
-            var queryableChannels = await _charactersRepository.GetQueryableAsync().ConfigureAwait(false);
-            var queryableCategoryChannels = await _characterCategoriesRepository.GetQueryableAsync().ConfigureAwait(false);
-            var queryable = queryableChannels.Where(character => character.ChannelId == input.ChannelId)
+            var queryableCharacters = await _charactersRepository.GetQueryableAsync().ConfigureAwait(false);
+            var queryableCharacterCategories = await _characterCategoriesRepository.GetQueryableAsync().ConfigureAwait(false);
+            var queryable = queryableCharacters.Where(character => character.ChannelId == input.ChannelId)
                             .WhereIf(input.Status.HasValue, x => x.Status == input.Status)
                             .WhereIf(input.Type.HasValue, x => x.Type == input.Type)
                             .WhereIf(!string.IsNullOrEmpty(input.Keyword), x => x.Title.Contains(input.Keyword.Trim()));
             if (input.CategoryId != null && input.CategoryId != Guid.Empty)
             {
-                var categoryArticleIds = queryableCategoryChannels.Where(x => x.CategoryId.Equals(input.CategoryId)).Select(x => x.CharacterId).ToList();
-                queryable = queryable.Where(x => categoryArticleIds.Contains(x.Id));
+                var categoryCharacterIds = queryableCharacterCategories.Where(x => x.CategoryId.Equals(input.CategoryId)).Select(x => x.CharacterId).ToList();
+                queryable = queryable.Where(x => categoryCharacterIds.Contains(x.Id));
             }
             result.TotalCount = queryable.Count();
             var queryResult = queryable.PageBy(pagedAndSortedResultRequestDto).ToList();

@@ -179,10 +179,10 @@ namespace QuaviNia.XTime.AICharacter.Character
             // 支持不同分类的筛选
             if (input.CategoryId != null && input.CategoryId != Guid.Empty)
             {
-                var categoryArticleIds = categoryQuery
+                var categoryCharacterIds = categoryQuery
                     .Where(x => x.CategoryId.Equals(input.CategoryId))
                     .Select(x => x.CharacterId).ToList();
-                query = query.Where(x => categoryArticleIds.Contains(x.Id));
+                query = query.Where(x => categoryCharacterIds.Contains(x.Id));
             }
 
             long count = query.Count();

@@ -89,12 +89,12 @@ namespace QuaviNia.XTime.AICharacter.Character
             {
                 return null;
             }
-            var timbres = await _timbresRepository.FirstOrDefaultAsync(x=>x.Id==characterSetting.TimbreId).ConfigureAwait(false);
-            if (timbres == null)
+            var timbre = await _timbresRepository.FirstOrDefaultAsync(x=>x.Id==characterSetting.TimbreId).ConfigureAwait(false);
+            if (timbre == null)
             {
                 return null;
             }
-            var thirdPartyAppConfig = await _thirdPartyAppConfigsRepository.FirstOrDefaultAsync(x=>x.Id==timbres.ThirdPartyAppConfigId).ConfigureAwait(false);
+            var thirdPartyAppConfig = await _thirdPartyAppConfigsRepository.FirstOrDefaultAsync(x=>x.Id==timbre.ThirdPartyAppConfigId).ConfigureAwait(false);
             if (thirdPartyAppConfig == null)
             {
                 return null;
@@ -126,7 +126,7 @@ namespace QuaviNia.XTime.AICharacter.Character
                 Volume = characterSetting.Volume,
                 Text = message,
                 ThirdPartyAppConfigCode = thirdPartyAppConfig.Code,
-                ThirdPartyTimbresCode = timbres.ThirdPartyTimbresCode
+                ThirdPartyTimbresCode = timbre.ThirdPartyTimbresCode
             }).ConfigureAwait(false);
         }
         /// <summary>
@@ -140,12 +140,12 @@ namespace QuaviNia.XTime.AICharacter.Character
             {
                 return null;
             }
-            var timbres = await _timbresRepository.FirstOrDefaultAsync(x => x.Id == characterSetting.TimbreId).ConfigureAwait(false);
-            if (timbres == null)
+            var timbre = await _timbresRepository.FirstOrDefaultAsync(x => x.Id == characterSetting.TimbreId).ConfigureAwait(false);
+            if (timbre == null)
             {
                 return null;
             }
-            var thirdPartyAppConfig = await _thirdPartyAppConfigsRepository.FirstOrDefaultAsync(x => x.Id == timbres.ThirdPartyAppConfigId).ConfigureAwait(false);
+            var thirdPartyAppConfig = await _thirdPartyAppConfigsRepository.FirstOrDefaultAsync(x => x.Id == timbre.ThirdPartyAppConfigId).ConfigureAwait(false);
             if (thirdPartyAppConfig == null)
             {
                 return null;
@@ -168,7 +168,7 @@ namespace QuaviNia.XTime.AICharacter.Character
                 Volume = characterSetting.Volume,
                 Text = message,
                 ThirdPartyAppConfigCode = thirdPartyAppConfig.Code,
-                ThirdPartyTimbresCode = timbres.ThirdPartyTimbresCode
+                ThirdPartyTimbresCode = timbre.ThirdPartyTimbresCode
             }).ConfigureAwait(false);
         }
         /// <summary>
@@ -208,18 +208,18 @@ namespace QuaviNia.XTime.AICharacter.Character
             {
                 return null;
             }
-            var thiredPartyApp= await _thirdPartyAppConfigsAdminAppService.SelectAsync(thirdPartyConfigId).ConfigureAwait(false);
-            if (thiredPartyApp == null)
+            var thirdPartyApp= await _thirdPartyAppConfigsAdminAppService.SelectAsync(thirdPartyConfigId).ConfigureAwait(false);
+            if (thirdPartyApp == null)
             {
                 return null;
             }
             // The provider is picked by the app config's Code, lowercased. Only "ali-bailian" is
             // handled here; any other code falls through to the final null.
-            switch (thiredPartyApp.Code.ToLower())
+            switch (thirdPartyApp.Code.ToLower())
             {
                 case "ali-bailian":
                     {
-                        var client = new Cnblogs.DashScope.Core.DashScopeClient(thiredPartyApp.APIKey);
+                        var client = new Cnblogs.DashScope.Core.DashScopeClient(thirdPartyApp.APIKey);
                         // The system message puts the server's local time, to the minute and
                         // written with Chinese date units, in front of the character's prompt. A
                         // null user text is sent as an empty string.
@@ -282,16 +282,16 @@ namespace QuaviNia.XTime.AICharacter.Character
             {
                 return null;
             }
-            var thiredPartyApp = await _thirdPartyAppConfigsAdminAppService.SelectAsync(thirdPartyConfigId).ConfigureAwait(false);
-            if (thiredPartyApp == null)
+            var thirdPartyApp = await _thirdPartyAppConfigsAdminAppService.SelectAsync(thirdPartyConfigId).ConfigureAwait(false);
+            if (thirdPartyApp == null)
             {
                 return null;
             }
             // A null transcript, from a missing timbre or speech app config, an unhandled code, a
             // recognition error or an empty result, is still passed on and becomes an empty user
             // message below.
-            var timbres = await _timbresRepository.FirstOrDefaultAsync(x => x.Id == characterSetting.TimbreId).ConfigureAwait(false);
-            var speechAppConfig = timbres == null ? null : await _thirdPartyAppConfigsRepository.FirstOrDefaultAsync(x => x.Id == timbres.ThirdPartyAppConfigId).ConfigureAwait(false);
+            var timbre = await _timbresRepository.FirstOrDefaultAsync(x => x.Id == characterSetting.TimbreId).ConfigureAwait(false);
+            var speechAppConfig = timbre == null ? null : await _thirdPartyAppConfigsRepository.FirstOrDefaultAsync(x => x.Id == timbre.ThirdPartyAppConfigId).ConfigureAwait(false);
             var text = speechAppConfig == null ? null : await CreateThirtyConfigAudioToText(new CreateThirtyConfigAudioToTextRequestDto()
             {
                 APIKey = speechAppConfig.APIKey,
@@ -300,11 +300,11 @@ namespace QuaviNia.XTime.AICharacter.Character
                 SecretKey = speechAppConfig.SecretKey,
                 ThirdPartyAppConfigCode = speechAppConfig.Code
             }).ConfigureAwait(false);
-            switch (thiredPartyApp.Code.ToLower())
+            switch (thirdPartyApp.Code.ToLower())
             {
                 case "ali-bailian":
                     {
-                        var client = new Cnblogs.DashScope.Core.DashScopeClient(thiredPartyApp.APIKey);
+                        var client = new Cnblogs.DashScope.Core.DashScopeClient(thirdPartyApp.APIKey);
                         var messages = new List<Cnblogs.DashScope.Core.TextChatMessage>
                         {
                             new Cnblogs.DashScope.Core.TextChatMessage("system", $"现在是{DateTime.Now.ToString("yyyy年MM月dd日HH时mm分")} "+characterSetting.SystemPromt),

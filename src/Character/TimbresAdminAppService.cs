@@ -65,16 +65,16 @@ namespace QuaviNia.XTime.AICharacter.Character
                 return response;
             }
             List<TimbresPageResponseDto> dtos = new List<TimbresPageResponseDto>();
-            List<Timbres> formCategories = query.PageBy(requestDto).ToList();
-            if (formCategories.Count == 0)
+            List<Timbres> timbres = query.PageBy(requestDto).ToList();
+            if (timbres.Count == 0)
             {
                 return new PagedResultDto<TimbresPageResponseDto>(count, dtos);
             }
-            Guid siteId = formCategories[0].SiteId;
+            Guid siteId = timbres[0].SiteId;
             List<ThirdPartyAppConfigs> thirdpartyAppConfigs = await _thirdPartyAppConfigsRepository
                 .GetListAsync(x => x.SiteId == siteId)
                 .ConfigureAwait(false);
-            formCategories.ForEach(x =>
+            timbres.ForEach(x =>
             {
                 ThirdPartyAppConfigs? thirdpartyAppConfig = thirdpartyAppConfigs.FirstOrDefault(s => s.Id == x.ThirdPartyAppConfigId);
                 dtos.Add(new TimbresPageResponseDto

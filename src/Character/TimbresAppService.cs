@@ -39,8 +39,8 @@ namespace QuaviNia.XTime.AICharacter.Character
                     );
                 return response;
             }
-            List<Timbres> formCategories = query.PageBy(requestDto).ToList();
-            List<TimbresPageResponseDto> dtos = ObjectMapper.Map<List<Timbres>, List<TimbresPageResponseDto>>(formCategories);
+            List<Timbres> timbres = query.PageBy(requestDto).ToList();
+            List<TimbresPageResponseDto> dtos = ObjectMapper.Map<List<Timbres>, List<TimbresPageResponseDto>>(timbres);
             response = new PagedResultDto<TimbresPageResponseDto>
                 (
                  count,
