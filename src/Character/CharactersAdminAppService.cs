@@ -131,7 +131,6 @@ namespace QuaviNia.XTime.AICharacter.Character
         /// </summary>
         public virtual async Task<PagedResultDto<CharactersPageResponseDto>> GetPageAsync(CharactersPageRequestDto input)
         {
-            var result = new PagedResultDto<CharactersPageResponseDto>();
             var pagedAndSortedResultRequestDto = new PagedAndSortedResultRequestDto()
             {
                 MaxResultCount = input.PageSize,
@@ -148,11 +147,10 @@ namespace QuaviNia.XTime.AICharacter.Character
                 var categoryCharacterIds = queryableCharacterCategories.Where(x => x.CategoryId.Equals(input.CategoryId)).Select(x => x.CharacterId).ToList();
                 queryable = queryable.Where(x => categoryCharacterIds.Contains(x.Id));
             }
-            result.TotalCount = queryable.Count();
+            long totalCount = queryable.Count();
             var queryResult = queryable.PageBy(pagedAndSortedResultRequestDto).ToList();
             var mapModels = ObjectMapper.Map<List<Characters>, List<CharactersPageResponseDto>>(queryResult);
-            result = new PagedResultDto<CharactersPageResponseDto>(result.TotalCount, mapModels);
-            return result;
+            return new PagedResultDto<CharactersPageResponseDto>(totalCount, mapModels);
         }
     }
 }

@@ -159,8 +159,6 @@ namespace QuaviNia.XTime.AICharacter.Character
         /// <returns></returns>
         public virtual async Task<PagedResultDto<CharactersPageResponseDto>> GetPageAsync(CharactersPageRequestDto input)
         {
-            var result = new PagedResultDto<CharactersPageResponseDto>();
-
             var pagedAndSortedResultRequestDto = new PagedAndSortedResultRequestDto()
             {
                 MaxResultCount = input.PageSize,
@@ -190,9 +188,7 @@ namespace QuaviNia.XTime.AICharacter.Character
 
             var dtolist = ObjectMapper.Map<List<Characters>, List<CharactersPageResponseDto>>(list);
 
-            result = new PagedResultDto<CharactersPageResponseDto>(count, dtolist);
-
-            return result;
+            return new PagedResultDto<CharactersPageResponseDto>(count, dtolist);
         }
     }
 }

@@ -72,9 +72,7 @@ namespace QuaviNia.XTime.AICharacter.Character
                 // caller as a null string.
                 throw new DataNotExistsErrorException(nameof(characterSetting));
             }
-            var message=await CreateThirtyConfigChat(characterSetting, input.Message).ConfigureAwait(false);
-
-            return message;
+            return await CreateThirtyConfigChat(characterSetting, input.Message).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -193,7 +191,7 @@ namespace QuaviNia.XTime.AICharacter.Character
             // Only the first item of the chat entry's collection is read; any further items have
             // no effect.
             var appConfig = thirdPartyAppChannelConfig.Value.FirstOrDefault();
-            if ((appConfig.Value == null))
+            if (appConfig.Value == null)
             {
                 return null;
             }
@@ -269,7 +267,7 @@ namespace QuaviNia.XTime.AICharacter.Character
                 return null;
             }
             var appConfig = thirdPartyAppChannelConfig.Value.FirstOrDefault();
-            if ((appConfig.Value == null))
+            if (appConfig.Value == null)
             {
                 return null;
             }

@@ -29,7 +29,6 @@ namespace QuaviNia.XTime.AICharacter.Character
         }
         public virtual async Task<TimbresDto> GetAsync(Guid id)
         {
-            TimbresDto response = new TimbresDto();
             Timbres model = await _timbresRepository
                 .FirstOrDefaultAsync(x => x.Id == id)
                 .ConfigureAwait(false);
@@ -37,12 +36,10 @@ namespace QuaviNia.XTime.AICharacter.Character
             {
                 throw new DataNotExistsErrorException(nameof(model));
             }
-            response = ObjectMapper.Map<Timbres, TimbresDto>(model);
-            return response;
+            return ObjectMapper.Map<Timbres, TimbresDto>(model);
         }
         public virtual async Task<PagedResultDto<TimbresPageResponseDto>> GetPageAsync(TimbresPageRequestDto input)
         {
-            PagedResultDto<TimbresPageResponseDto> response = new PagedResultDto<TimbresPageResponseDto>();
             PagedAndSortedResultRequestDto requestDto = new PagedAndSortedResultRequestDto();
             requestDto.MaxResultCount = input.PageSize;
             requestDto.SkipCount = input.GetSkipCount();
@@ -57,12 +54,11 @@ namespace QuaviNia.XTime.AICharacter.Character
             long count = query.Count();
             if (count == 0)
             {
-                response = new PagedResultDto<TimbresPageResponseDto>
+                return new PagedResultDto<TimbresPageResponseDto>
                     (
                      count,
                      new List<TimbresPageResponseDto>()
                     );
-                return response;
             }
             List<TimbresPageResponseDto> dtos = new List<TimbresPageResponseDto>();
             List<Timbres> timbres = query.PageBy(requestDto).ToList();
@@ -93,16 +89,14 @@ namespace QuaviNia.XTime.AICharacter.Character
                    }
                 });
             });
-            response = new PagedResultDto<TimbresPageResponseDto>
+            return new PagedResultDto<TimbresPageResponseDto>
                 (
                  count,
                  dtos
                 );
-            return response;
         }
         public virtual async Task<TimbresCreateResponseDto> InsertAsync(TimbresCreateDto input)
         {
-            TimbresCreateResponseDto response = new TimbresCreateResponseDto();
             Timbres model = await _timbresManager.CreateAsync(
                 input.ChannelId,
                 input.ThirdPartyAppConfigId,
@@ -115,8 +109,7 @@ namespace QuaviNia.XTime.AICharacter.Character
                 input.Sort)
                 .ConfigureAwait(false);
             model = await _timbresRepository.InsertAsync(model, true).ConfigureAwait(false);
-            response = ObjectMapper.Map<Timbres, TimbresCreateResponseDto>(model);
-            return response;
+            return ObjectMapper.Map<Timbres, TimbresCreateResponseDto>(model);
         }
         public virtual async Task<TimbresCreateResponseDto> UpdateAsync(Guid id, TimbresUpdateDto input)
         {
@@ -127,7 +120,6 @@ namespace QuaviNia.XTime.AICharacter.Character
             {
                 throw new DataNotExistsErrorException(nameof(id));
             }
-            TimbresCreateResponseDto response = new TimbresCreateResponseDto();
             model = await _timbresManager.UpdateAsync(
                 model,
                 input.ThirdPartyAppConfigId,
@@ -140,8 +132,7 @@ namespace QuaviNia.XTime.AICharacter.Character
                 input.Sort)
                 .ConfigureAwait(false);
             model = await _timbresRepository.UpdateAsync(model).ConfigureAwait(false);
-            response = ObjectMapper.Map<Timbres, TimbresCreateResponseDto>(model);
-            return response;
+            return ObjectMapper.Map<Timbres, TimbresCreateResponseDto>(model);
         }
         public virtual async Task DeleteAsync(Guid id)
         {

@@ -23,7 +23,6 @@ namespace QuaviNia.XTime.AICharacter.Character
        
         public virtual async Task<PagedResultDto<TimbresPageResponseDto>> GetPageAsync(TimbresPageRequestDto input)
         {
-            PagedResultDto<TimbresPageResponseDto> response = new PagedResultDto<TimbresPageResponseDto>();
             PagedAndSortedResultRequestDto requestDto = new PagedAndSortedResultRequestDto();
             requestDto.MaxResultCount = input.PageSize;
             requestDto.SkipCount = input.GetSkipCount();
@@ -32,21 +31,19 @@ namespace QuaviNia.XTime.AICharacter.Character
             long count = query.Count();
             if (count == 0)
             {
-                response = new PagedResultDto<TimbresPageResponseDto>
+                return new PagedResultDto<TimbresPageResponseDto>
                     (
                      count,
                      new List<TimbresPageResponseDto>()
                     );
-                return response;
             }
             List<Timbres> timbres = query.PageBy(requestDto).ToList();
             List<TimbresPageResponseDto> dtos = ObjectMapper.Map<List<Timbres>, List<TimbresPageResponseDto>>(timbres);
-            response = new PagedResultDto<TimbresPageResponseDto>
+            return new PagedResultDto<TimbresPageResponseDto>
                 (
                  count,
                  dtos
                 );
-            return response;
         }
     }
 }
